@@ -134,7 +134,7 @@ namespace excel2lua
                                 sbsc.Append("\"");
                                 sben.Append("\"");
                                 String sc = ee.GetCellStr(name, i, 2);
-                                String en = ee.GetCellStr(name, i, 4);
+                                String en = ee.GetCellStr(name, i, 3);
 
                                 sc = sc.Replace("\"", "");
                                 en = en.Replace("\"", "");
@@ -152,7 +152,7 @@ namespace excel2lua
                                 sben.Append("{");
 
                                 sbsc.Append(ee.GetCellStr(name, i, 2));
-                                sben.Append(ee.GetCellStr(name, i, 4));
+                                sben.Append(ee.GetCellStr(name, i, 3));
 
                                 sbsc.Append("}\r\n");
                                 sben.Append("}\r\n");

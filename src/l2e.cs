@@ -91,11 +91,9 @@ namespace excel2lua
                 {
                     if (file.Name.Equals("tab_string.lua") || file.Name.Equals("tab_string_en.lua"))
                     {
-                        excelColIskind++;
-                        // Each matching file moves to the next spreadsheet column, so the first
-                        // file met fills column 1 and the second fills column 2. Which language
-                        // lands in "简体" or "英文" depends on the order GetFileSystemInfos returns
-                        // the files, not on the file name.
+                        // The file name gives the column: tab_string.lua fills "简体" (column 1)
+                        // and tab_string_en.lua fills "英文" (column 2).
+                        excelColIskind = file.Name.Equals("tab_string.lua") ? 1 : 2;
                         StreamWriter sw = new StreamWriter("temp", false, Encoding.Default);
                         // The text is read as UTF-8 without BOM and rewritten in the system
                         // default code page to "temp" in the working directory before Lua runs it.
