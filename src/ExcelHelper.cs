@@ -29,7 +29,7 @@ namespace excel2lua
       {
         NPOI.SS.UserModel.ICell cell = row.GetCell(j);
         // Duplicate header text makes Columns.Add throw.
-        dt.Columns.Add(cell.ToString());
+        dt.Columns.Add(cell == null ? "" : cell.ToString());
       }
       #endregion
 
@@ -40,7 +40,7 @@ namespace excel2lua
         NPOI.SS.UserModel.IRow rows = sheet.GetRow(i);
 
         DataRow dataRow = dt.NewRow();
-        if (rows != null)
+        if (rows != null && rows.FirstCellNum >= 0)
         {
           // Cells beyond the header's width are ignored.
           for (int j = rows.FirstCellNum; j < cNum; ++j)

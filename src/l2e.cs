@@ -94,12 +94,13 @@ namespace excel2lua
                         // The file name gives the column: tab_string.lua fills "简体" (column 1)
                         // and tab_string_en.lua fills "英文" (column 2).
                         excelColIskind = file.Name.Equals("tab_string.lua") ? 1 : 2;
-                        StreamWriter sw = new StreamWriter("temp", false, Encoding.Default);
-                        // The text is read as UTF-8 without BOM and rewritten in the system
-                        // default code page to "temp" in the working directory before Lua runs it.
-                        // That file is overwritten for each language file.
-                        sw.WriteLine(File.ReadAllText(file.FullName, utf8WithoutBom));
-                        sw.Close();
+                        using (StreamWriter sw = new StreamWriter("temp", false, Encoding.Default))
+                        {
+                            // The text is read as UTF-8 without BOM and rewritten in the system
+                            // default code page to "temp" in the working directory before Lua runs it.
+                            // That file is overwritten for each language file.
+                            sw.WriteLine(File.ReadAllText(file.FullName, utf8WithoutBom));
+                        }
                         // After this, the g_string.* globals hold the tables of the file just
                         // loaded, which replace those of the previous file.
                         lua.DoFile("temp");//处理掉lua文件的头部，$格式问题

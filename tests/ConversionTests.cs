@@ -102,5 +102,26 @@ namespace excel2lua
             e.closeExcel();
             Assert.Contains("_item[1001] = \"One\"\r\n", File.ReadAllText("tab_string_en.lua"));
         }
+
+        [Fact]
+        public void ReadExcelXTakesEmptyHeaderCellsAndRows()
+        {
+            ExcelEdit ee = new ExcelEdit();
+            ee.CreateExcelFile("gap.xlsx");
+            ee.Open("gap.xlsx");
+            ee.SetCellStr("Sheet1", 1, 1, "key");
+            ee.SetCellStr("Sheet1", 1, 3, "英文");
+            ee.SetCellStr("Sheet1", 2, 2, "长剑");
+            ee.wb.Worksheets["Sheet1"].Row(3).Height = 30;
+            ee.SetCellStr("Sheet1", 4, 3, "Sword");
+            ee.Save();
+            ee.Close();
+
+            System.Data.DataTable dt = ExcelHelper.ReadExcelX("gap.xlsx");
+            Assert.Equal(3, dt.Columns.Count);
+            Assert.Equal("长剑", dt.Rows[1][1]);
+            Assert.Equal("", dt.Rows[2][2].ToString());
+            Assert.Equal("Sword", dt.Rows[3][2]);
+        }
     }
 }
