@@ -22,7 +22,7 @@ namespace excel2lua
         //被修改的单元格的行数, 列数,  对应的 该sheet的名字
         private Dictionary<Dictionary<int, int>, string> Row_Col_SheetName = new Dictionary<Dictionary<int, int>, string>();
         private string tableHead = null;//表头
-        private string pathStr = string.Empty;
+        private string tableName = string.Empty;
         public l2e(cfgReader c)
         {
             lua = new Lua();
@@ -55,15 +55,15 @@ namespace excel2lua
 
                 foreach (string tn in cfr.tableNameAndSheetName.Keys)
                 {
-                    pathStr = tn;
-                    ee.AddSheet(cfr.tableNameAndSheetName[pathStr]);
+                    tableName = tn;
+                    ee.AddSheet(cfr.tableNameAndSheetName[tableName]);
                     // Row 1 holds the table name and row 4 holds the headers. Columns 1 to 3 (key,
                     // 简体, 英文) correspond to DataTable columns 0 to 2.
-                    ee.SetCellStr(cfr.tableNameAndSheetName[pathStr], 1, 1, pathStr);
+                    ee.SetCellStr(cfr.tableNameAndSheetName[tableName], 1, 1, tableName);
 
-                    ee.SetCellStr(cfr.tableNameAndSheetName[pathStr], 4, 1, "key");
-                    ee.SetCellStr(cfr.tableNameAndSheetName[pathStr], 4, 2, "简体");
-                    ee.SetCellStr(cfr.tableNameAndSheetName[pathStr], 4, 3, "英文");
+                    ee.SetCellStr(cfr.tableNameAndSheetName[tableName], 4, 1, "key");
+                    ee.SetCellStr(cfr.tableNameAndSheetName[tableName], 4, 2, "简体");
+                    ee.SetCellStr(cfr.tableNameAndSheetName[tableName], 4, 3, "英文");
                 }
                 ee.Save();
                 ee.Close();
@@ -71,18 +71,19 @@ namespace excel2lua
             /*统一抓取出所有的表内容*/
             foreach (string tn in cfr.tableNameAndSheetName.Keys)
             {
-                pathStr = tn;
+                tableName = tn;
                 DataTable dt = new DataTable();
                 // All sheets are loaded before any Lua file, so both languages update the same
                 // DataTable per sheet.
-                ee.Excel2DataTable(excelPath, cfr.tableNameAndSheetName[pathStr], dt);
+                ee.Excel2DataTable(excelPath, cfr.tableNameAndSheetName[tableName], dt);
                 // The sheet key is "g_string." plus the configured name without its first
-                // character, so "_item" becomes "g_string.item". Line 219 rebuilds the name by
-                // prefixing "_", so configured names are expected to start with "_".
-                TableName_Excel.Add("g_string." + pathStr.Substring(1), dt);
+                // character, so "_item" becomes "g_string.item". The write-back at the end
+                // rebuilds the name by prefixing "_", so configured names are expected to start
+                // with "_".
+                TableName_Excel.Add("g_string." + tableName.Substring(1), dt);
             }
 
-            int excelColIskind = 0;
+            int languageCol = 0;
             for (int i = 0; i < dirInfo.Length; i++)
             {
                 FileInfo file = dirInfo[i] as FileInfo;//检查文件的后缀
@@ -93,7 +94,7 @@ namespace excel2lua
                     {
                         // The file name gives the column: tab_string.lua fills "简体" (column 1)
                         // and tab_string_en.lua fills "英文" (column 2).
-                        excelColIskind = file.Name.Equals("tab_string.lua") ? 1 : 2;
+                        languageCol = file.Name.Equals("tab_string.lua") ? 1 : 2;
                         using (StreamWriter sw = new StreamWriter("temp", false, Encoding.Default))
                         {
                             // The text is read as UTF-8 without BOM and rewritten in the system
@@ -106,9 +107,9 @@ namespace excel2lua
                         lua.DoFile("temp");//处理掉lua文件的头部，$格式问题
                         foreach (string tn in cfr.tableNameAndSheetName.Keys)
                         {
-                            pathStr = tn;
-                            string kind = cfr.tableNameAndKind[pathStr];
-                            string sheetName = cfr.tableNameAndSheetName[pathStr];
+                            tableName = tn;
+                            string kind = cfr.tableNameAndKind[tableName];
+                            string sheetName = cfr.tableNameAndSheetName[tableName];
                             string globalTableName = "g_string." + tn.Substring(1);
                             LuaTable language_table = lua.GetTable(globalTableName);
                             foreach (DictionaryEntry de in language_table)
@@ -119,7 +120,6 @@ namespace excel2lua
 
                                 int ishas = 0;
                                 int rows = dt.Rows.Count;
-                                int cols = dt.Columns.Count;
                                 int keyIndex = 0;//要更新内容所在的行数
 
                                 string luaKey = de.Key.ToString();
@@ -149,7 +149,7 @@ namespace excel2lua
                                 {
                                     // Values are escaped ("\n" becomes the two characters \n) and
                                     // wrapped in quotes. This is the same form written to cells,
-                                    // so the comparison at line 156 matches unchanged text.
+                                    // so the comparison below matches unchanged text.
                                     if (kind.Equals("S"))//内容是单一string
                                     {
                                         luaValue = de.Value.ToString();
@@ -171,10 +171,9 @@ namespace excel2lua
                                     }
 
                                     /*↓查看记录被改变的单元格*/
-                                    string tp = dt.Rows[keyIndex][excelColIskind].ToString();
-                                    // A difference is only recorded; the cell is still overwritten
-                                    // at line 208.
-                                    if (!tp.Equals(luaValue))
+                                    string oldValue = dt.Rows[keyIndex][languageCol].ToString();
+                                    // A difference is only recorded; the cell is still overwritten below.
+                                    if (!oldValue.Equals(luaValue))
                                     {
                                         try
                                         {
@@ -182,10 +181,10 @@ namespace excel2lua
                                             // reference, so the same cell can be recorded more
                                             // than once without Add throwing.
                                             Dictionary<int, int> rc = new Dictionary<int, int>();
-                                            rc.Add(keyIndex, excelColIskind);
-                                            Row_Col_SheetName.Add(rc, cfr.tableNameAndSheetName[pathStr]);
+                                            rc.Add(keyIndex, languageCol);
+                                            Row_Col_SheetName.Add(rc, cfr.tableNameAndSheetName[tableName]);
                                         }
-                                        catch (Exception ex)
+                                        catch (Exception)
                                         {
                                             //不做处理
                                         }
@@ -222,10 +221,10 @@ namespace excel2lua
                                     try
                                     {
                                         Dictionary<int, int> rc = new Dictionary<int, int>();
-                                        rc.Add(keyIndex, excelColIskind);
-                                        Row_Col_SheetName.Add(rc, cfr.tableNameAndSheetName[pathStr]);
+                                        rc.Add(keyIndex, languageCol);
+                                        Row_Col_SheetName.Add(rc, cfr.tableNameAndSheetName[tableName]);
                                     }
-                                    catch (Exception ex)
+                                    catch (Exception)
                                     {
                                         //不做处理
                                     }
@@ -233,7 +232,7 @@ namespace excel2lua
                                 }
                                 // If kind is neither "S" nor "T", luaValue stays "" and the cell
                                 // is cleared.
-                                dt.Rows[keyIndex][excelColIskind] = luaValue;//添加lua内容
+                                dt.Rows[keyIndex][languageCol] = luaValue;//添加lua内容
                             }
                         }
                     }
@@ -243,11 +242,11 @@ namespace excel2lua
             ee.Open(excelPath);
             foreach (string ns in TableName_Excel.Keys)
             {
-                pathStr = ns;
+                tableName = ns;
 
-                string newPath = "_" + pathStr.Substring(pathStr.IndexOf(".") + 1);
+                string cfgTableName = "_" + tableName.Substring(tableName.IndexOf(".") + 1);
 
-                ee.DataTable2Excel(excelPath, cfr.tableNameAndSheetName[newPath], TableName_Excel[pathStr]);
+                ee.DataTable2Excel(excelPath, cfr.tableNameAndSheetName[cfgTableName], TableName_Excel[tableName]);
             }
             ee.Save();
             ee.Close();
