@@ -16,7 +16,7 @@ namespace excel2lua
         private StringBuilder sbsc = new StringBuilder();   //简体
         private StringBuilder sben = new StringBuilder();   //英文
 
-        Dictionary<string, string> kindAndName = new Dictionary<string, string>();
+        Dictionary<string, string> tableNameAndSheetName = new Dictionary<string, string>();
         public e2l(cfgReader c)
         {
             ee = new ExcelEdit();
@@ -41,7 +41,7 @@ namespace excel2lua
 
         public void openExcel(String path)
         {
-            kindAndName.Clear();
+            tableNameAndSheetName.Clear();
             ee.Open(path);
             for (int i = 1; i <= ee.wb.Worksheets.Count; ++i)
             {
@@ -51,7 +51,7 @@ namespace excel2lua
                 {
                     if (val.Equals(pair.Key))
                     {
-                        kindAndName.Add(val, name);
+                        tableNameAndSheetName.Add(val, name);
                     }
                 }
 
@@ -61,15 +61,15 @@ namespace excel2lua
             foreach (KeyValuePair<string, string> pair in cfr.tableNameAndKind)
             {
                 sb.Append("g_string.");
-                sb.Append(pair.Key.ToString().Substring(1));
+                sb.Append(pair.Key.Substring(1));
                 sb.Append(" = {}\t\t--");
 
                 String name = "unknown";
                 try
                 {
-                    name = kindAndName[pair.Key.ToString()];
+                    name = tableNameAndSheetName[pair.Key];
                 }
-                catch (Exception e) { }
+                catch (Exception) { }
 
                 sb.Append(name);
                 sb.Append("\r\n");
@@ -79,9 +79,9 @@ namespace excel2lua
             foreach (KeyValuePair<string, string> pair in cfr.tableNameAndKind)
             {
                 sb.Append("local ");
-                sb.Append(pair.Key.ToString());
+                sb.Append(pair.Key);
                 sb.Append(" = g_string.");
-                sb.Append(pair.Key.ToString().Substring(1));
+                sb.Append(pair.Key.Substring(1));
                 sb.Append("\r\n");
             }
             sb.Append("\r\n");
@@ -129,7 +129,7 @@ namespace excel2lua
                             cfr.tableNameAndKind.Keys.Contains(val) 
                             )
                         {
-                            if (cfr.tableNameAndKind[val].ToString().Equals("S"))
+                            if (cfr.tableNameAndKind[val].Equals("S"))
                             {
                                 sbsc.Append("\"");
                                 sben.Append("\"");
@@ -146,7 +146,7 @@ namespace excel2lua
                                 sbsc.Append("\"\r\n");
                                 sben.Append("\"\r\n");
                             }
-                            else if (cfr.tableNameAndKind[val].ToString().Equals("T"))
+                            else if (cfr.tableNameAndKind[val].Equals("T"))
                             {
                                 sbsc.Append("{");
                                 sben.Append("{");
