@@ -21,10 +21,10 @@ namespace excel2lua
             String readToEnd = streamReader.ReadToEnd();
             streamReader.Close();
 
-            String replaced = readToEnd.Substring(0, readToEnd.IndexOf("=")).Trim();
+            String kindNameSheetNameText = readToEnd.Substring(0, readToEnd.IndexOf("=")).Trim();
             keepStr = readToEnd.Substring(readToEnd.LastIndexOf("=====") + 5).Trim();
 
-            String[] kindNameSheetNameList = replaced.Split('\n');
+            String[] kindNameSheetNameList = kindNameSheetNameText.Split('\n');
             for (int i = 0; i < kindNameSheetNameList.Length; i++)
             {
                 int oneIndex = kindNameSheetNameList[i].IndexOf(" ");
